@@ -78,20 +78,19 @@ public class UIScript : MonoBehaviour {
 
 	void PlayerImageUpdate()
 	{
-		// Exactly 3 and 6 match no branch, so the previous image stays shown.
 		if (normalNum >= 7)
 		{
 			Player1.SetActive(true);
 			Player2.SetActive (false);
 			Player3.SetActive (false);
 		}
-		else if(3 < normalNum && normalNum < 6)
+		else if(3 < normalNum && normalNum <= 6)
 		{
 			Player1.SetActive(false);
 			Player2.SetActive (true);
 			Player3.SetActive (false);
 		}
-		else if(normalNum < 3)
+		else if(normalNum <= 3)
 		{
 			Player1.SetActive(false);
 			Player2.SetActive (false);
