@@ -51,9 +51,9 @@ public class NormalController : MonoBehaviour {
 		}
 
 		GetDirection (0.5f);
-		// While the right button is held, velocity set by gathering is kept instead of
+		// While the right button or a touch is held, velocity set by gathering is kept instead of
 		// overwritten.
-		if (!Input.GetMouseButton (1)) 
+		if (!Input.GetMouseButton (1) && Input.touchCount == 0) 
 		{
 			rb.velocity = new Vector2 (speed * Mathf.Cos (dir), speed * Mathf.Sin (dir)); 
 		} 
