@@ -34,6 +34,8 @@ public class GameTests
 
 	static bool Shown(string name) => GameObject.Find(name);
 
+	static Vector2 Velocity(GameObject o) => o.GetComponent<Rigidbody2D>().velocity;
+
 	[Fact]
 	public void Title_shows_synopsis_on_its_button_then_a_click_starts_the_game()
 	{
@@ -65,18 +67,17 @@ public class GameTests
 	{
 		Game();
 		var citizens = Tagged("Normal");
-		var first = citizens.Select(c => c.GetComponent<Rigidbody2D>().velocity).ToArray();
+		var first = citizens.Select(Velocity).ToArray();
 		Assert.All(citizens, c =>
 		{
-			var v = c.GetComponent<Rigidbody2D>().velocity;
-			Assert.Equal(2, Vector2.Distance(v, new Vector2(0, 0)), 3);
-			Assert.Equal(v.x > 0 ? 180 : 0, c.transform.FindChild("NormalSprite").rotation.eulerAngles.y);
+			Assert.Equal(2, Vector2.Distance(Velocity(c), new Vector2(0, 0)), 3);
+			Assert.Equal(Velocity(c).x > 0 ? 180 : 0, c.transform.FindChild("NormalSprite").rotation.eulerAngles.y);
 		});
 		Away("AbNormal");
 		Host.Run("wait 29");
-		Assert.Equal(first, citizens.Select(c => c.GetComponent<Rigidbody2D>().velocity));
+		Assert.Equal(first, citizens.Select(Velocity));
 		Host.Run("wait 1");
-		Assert.All(citizens.Zip(first), p => Assert.NotEqual(p.Second, p.First.GetComponent<Rigidbody2D>().velocity));
+		Assert.All(citizens.Zip(first), p => Assert.NotEqual(p.Second, Velocity(p.First)));
 	}
 
 	[Fact]
@@ -105,7 +106,7 @@ public class GameTests
 		var p = strange.transform.position;
 		var nearest = Tagged("Normal").OrderBy(c => Vector3.Distance(c.transform.position, p)).First().transform.position;
 		var toward = new Vector2((nearest.x - p.x) / Vector3.Distance(nearest, p), (nearest.y - p.y) / Vector3.Distance(nearest, p));
-		Assert.InRange(Vector2.Distance(strange.GetComponent<Rigidbody2D>().velocity, toward), 0, 0.01f);
+		Assert.InRange(Vector2.Distance(Velocity(strange), toward), 0, 0.01f);
 		var effect = strange.transform.FindChild("Effect").gameObject;
 		Host.Run("wait 419");
 		Assert.False(effect.activeSelf);
@@ -208,7 +209,7 @@ public class GameTests
 		var count = Tagged("Normal").Length;
 		Assert.Equal(count, PlayerPrefs.GetInt("NormalNumber"));
 		Host.Run("wait 1");
-		Assert.All(Tagged("Normal").Concat(Tagged("AbNormal")), o => Assert.Equal(0, o.GetComponent<Rigidbody2D>().velocity.x));
+		Assert.All(Tagged("Normal").Concat(Tagged("AbNormal")), o => Assert.Equal(0, Velocity(o).x));
 		Host.Run("wait 118");
 		Assert.Equal("Game", Engine.Scene);
 		Host.Run("wait 1");
