@@ -80,14 +80,14 @@ public class GameManager : MonoBehaviour
 			isGameOver = true;
 			StartCoroutine (SceneChange ());
 		}
-		if (uis.getNormalNumber () == 0 && uis.getAbnormalNumber () == 0)
+		else if (uis.getNormalNumber () == 0 && uis.getAbnormalNumber () == 0)
 		{
 			isGameOver = true;
 			StartCoroutine (SceneChange ());
 		}
 		// This already covers the case above, since no strange ones left ends the round whatever
 		// the citizen count.
-		if(uis.getAbnormalNumber () == 0)
+		else if(uis.getAbnormalNumber () == 0)
 		{
 			isGameOver = true;
 			StartCoroutine (SceneChange ());

@@ -3,8 +3,8 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Counts down the time limit and counts citizens, strange ones and statues each frame for display
-/// and for GameManager.
+/// Counts down the time limit and counts citizens, strange ones and statues each frame for display;
+/// citizens and strange ones are counted again when GameManager reads them.
 /// </summary>
 public class UIScript : MonoBehaviour {
 	public int TimeLimit;		//from Inspector
@@ -105,11 +105,13 @@ public class UIScript : MonoBehaviour {
 
 	public int getNormalNumber()
 	{
+		Normal ();
 		return normalNum;
 	}
 
 	public int getAbnormalNumber()
 	{
+		AbNormal ();
 		return abnormalNum;
 	}
 }

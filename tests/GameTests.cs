@@ -215,6 +215,15 @@ public class GameTests
 		Host.Run("wait 1");
 		Assert.Equal("Result", Engine.Scene);
 
+		// The display may also update after GameManager, as Unity sets no order between objects.
+		Host.Start();
+		Engine.Load("Game");
+		var ui = GameObject.Find("UI");
+		Engine.Objects.Remove(ui);
+		Engine.Objects.Add(ui);
+		Host.Run("wait 1");
+		Assert.False(GameObject.Find("GameManager").GetComponent<GameManager>().isGameOver);
+
 		Game();
 		foreach (var s in Tagged("AbNormal"))
 		{
