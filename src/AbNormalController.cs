@@ -124,7 +124,7 @@ public class AbNormalController : MonoBehaviour {
 		// The nearest-citizen search scans every tagged object, so it runs at most once per
 		// second.
 		searchTime += Time.deltaTime;
-		counter += Time.deltaTime;
+		counter++;
 		if (searchTime >= 1)
 		{
 			nearObj = serchTag(this.gameObject, "Normal");
@@ -135,8 +135,8 @@ public class AbNormalController : MonoBehaviour {
 		{
 			dir = Mathf.Atan2(nearObj.transform.position.y - transform.position.y, nearObj.transform.position.x - transform.position.x);
 		}
-		// counter grows by deltaTime, so it rarely equals 120 exactly, and any nearObj overrides
-		// dir anyway.
+		// counter counts frames, so with no citizen left to chase a new heading comes every 181
+		// frames; any nearObj overrides dir anyway.
 		if(counter == 120)
 		{
 			dir = Random.Range (0, Mathf.PI * 2);
