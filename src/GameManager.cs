@@ -76,7 +76,7 @@ public class GameManager : MonoBehaviour
 		// Once the round ends, Update returns early, so these checks and the coroutine start only
 		// once.
 		if (uis.getRemainingTime () <= 0.01)
-		{;
+		{
 			isGameOver = true;
 			StartCoroutine (SceneChange ());
 		}
