@@ -59,21 +59,21 @@ public class UIScript : MonoBehaviour {
 	{
 		GameObject[] normalPlayer = GameObject.FindGameObjectsWithTag ("Normal");
 		normalNum = normalPlayer.Length;
-		normal.text = string.Empty + normalNum + "人";
+		normal.text = normalNum + "人";
 	}
 
 	void AbNormal()
 	{
-		GameObject[] normalPlayer = GameObject.FindGameObjectsWithTag ("AbNormal");
-		abnormalNum = normalPlayer.Length;
-		abnormal.text = string.Empty + abnormalNum + "人";
+		GameObject[] abnormalPlayer = GameObject.FindGameObjectsWithTag ("AbNormal");
+		abnormalNum = abnormalPlayer.Length;
+		abnormal.text = abnormalNum + "人";
 	}
 
 	void Jizo()
 	{
-		GameObject[] normalPlayer = GameObject.FindGameObjectsWithTag ("Jizo");
-		jizoNum = normalPlayer.Length;
-		jizo.text = string.Empty + jizoNum + "人";
+		GameObject[] jizoObj = GameObject.FindGameObjectsWithTag ("Jizo");
+		jizoNum = jizoObj.Length;
+		jizo.text = jizoNum + "人";
 	}
 
 	void PlayerImageUpdate()
